@@ -1,0 +1,4 @@
+namespace SharpDesktop
+{
+    public delegate void VirtualDesktopEventHandler(object sender, VirtualDesktopEventArgs e);
+}

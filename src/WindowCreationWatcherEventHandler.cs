@@ -1,0 +1,4 @@
+namespace SharpDesktop
+{
+    public delegate void WindowCreationWatcherEventHandler(object sender, WindowCreationWatcherEventArgs e);
+}

@@ -117,7 +117,7 @@ namespace SharpDesktop
                 // If it's the first iteration, we'll start at the foreground window
                 if (tempWindow == IntPtr.Zero)
                 {
-                    tempWindow = User32.GetWindow(User32.GetForegroundWindow(), GetWindowCmd.GW_HWNDNEXT);
+                    tempWindow = User32.GetForegroundWindow();
                 }
                 else
                 {

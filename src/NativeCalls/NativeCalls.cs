@@ -71,6 +71,37 @@ namespace SharpDesktop.NativeCalls
         MFT_RIGHTJUSTIFY = 0x4000L
     }
 
+    public enum WindowShowStyle
+    {
+        Hide = 0,
+        Show = 5,
+        Restore = 9
+    }
+
+    public enum GetClassLongPtr
+    {
+        GCL_HICON = -14
+    }
+
+    public enum GWL
+    {
+        GWL_STYLE = -16,
+        GWL_EXSTYLE = -20
+    }
+
+    [Flags]
+    public enum GWL_EX
+    {
+        WS_EX_TOOLWINDOW = 0x00000080,
+        WS_EX_LAYERED = 0x00080000
+    }
+
+    [Flags]
+    public enum LayeredWindowAttributeFlags : uint
+    {
+        LWA_ALPHA = 0x00000002
+    }
+
     #endregion Enums
 
     #region Structs

@@ -33,6 +33,7 @@ namespace SharpDesktop
         void _config_ConfigurationChanged(object sender, EventArgs e)
         {
             InitializeVirtualDesktop();
+            OnConfigurationChanged();
         }
 
         void _winWatch_WindowCreated(object sender, WindowCreationWatcherEventArgs e)

@@ -13,11 +13,11 @@ namespace SharpDesktop
         {
             get
             {
-                if (!Directory.Exists(Application.UserAppDataPath + @"\WindowBackups\"))
+                if (!Directory.Exists(Path.Combine(Application.UserAppDataPath, "WindowBackups" + Path.DirectorySeparatorChar)))
                 {
-                    Directory.CreateDirectory(Application.UserAppDataPath + @"\WindowBackups\");
+                    Directory.CreateDirectory(Path.Combine(Application.UserAppDataPath, "WindowBackups" + Path.DirectorySeparatorChar));
                 }
-                return Application.UserAppDataPath + @"\WindowBackups\";
+                return Path.Combine(Application.UserAppDataPath, "WindowBackups" + Path.DirectorySeparatorChar);
             }
         }
 

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace SharpDesktop.Tests
 {
-    // Base of every test: settings and backups in a temporary XDG_CONFIG_HOME, emptied before each test
+    // Base of every test: settings and backups in a temporary XDG_CONFIG_HOME, removed after each test
     // (Mono takes Application.UserAppDataPath from it); xlogo windows on the test run's own X server,
     // and the controllers of a test, ended after it.
     public abstract class WindowTest : IDisposable
@@ -20,10 +20,6 @@ namespace SharpDesktop.Tests
         protected WindowTest()
         {
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", ConfigHome);
-            if (Directory.Exists(ConfigHome))
-            {
-                Directory.Delete(ConfigHome, true);
-            }
         }
 
         protected VirtualDesktopController StartController(Configuration config, bool recoveryMode)
@@ -87,6 +83,10 @@ namespace SharpDesktop.Tests
                     program.Value.WaitForExit();
                 }
                 WaitFor(() => FindWindow(program.Key) == null);
+            }
+            if (Directory.Exists(ConfigHome))
+            {
+                Directory.Delete(ConfigHome, true);
             }
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.IO;
 using System.Windows.Forms;
 
@@ -146,7 +147,9 @@ namespace SharpDesktop
 
         private void AdjustDesktopNamesTable()
         {
-            int currentAmount = _configDS.DesktopNames.Count;
+            // Rows deleted since the last save stay in the table until then
+            DataRow[] currentRows = _configDS.DesktopNames.Select("", "DesktopNo");
+            int currentAmount = currentRows.Length;
             int newAmount = this.DesktopAmount;
 
             if (currentAmount < newAmount)
@@ -166,11 +169,9 @@ namespace SharpDesktop
             {
                 for (int i = currentAmount; i > newAmount; i--)
                 {
-                    _configDS.DesktopNames.Rows[i - 1].Delete();
+                    currentRows[i - 1].Delete();
                 }
             }
-
-            _configDS.AcceptChanges();
         }
 
         private void InitializeNewConfiguration()

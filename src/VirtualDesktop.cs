@@ -106,23 +106,15 @@ namespace SharpDesktop
         public void HideManagedWindows()
         {
             // Start with the topmost window
-            IntPtr tempWindow = IntPtr.Zero;
+            IntPtr tempWindow = User32.GetWindow(User32.GetDesktopWindow(), GetWindowCmd.GW_CHILD);
             int hiddenAmount = 0;
 
-            // While we haven't managed to hide all windows
-            while (hiddenAmount != ManagedWindows.Count)
+            // While we haven't managed to hide all windows, down to the bottom of the z-order
+            while (hiddenAmount != ManagedWindows.Count && tempWindow != IntPtr.Zero)
             {
                 // Look for the current window in our list.
                 SharpWindow sWindow = this.FindManagedWindowByHandle(tempWindow);
-                // If it's the first iteration, we'll start at the foreground window
-                if (tempWindow == IntPtr.Zero)
-                {
-                    tempWindow = User32.GetForegroundWindow();
-                }
-                else
-                {
-                    tempWindow = User32.GetWindow(tempWindow, GetWindowCmd.GW_HWNDNEXT);
-                }
+                tempWindow = User32.GetWindow(tempWindow, GetWindowCmd.GW_HWNDNEXT);
 
                 if (sWindow != null)
                 {

@@ -32,26 +32,35 @@ namespace SharpDesktop
 
         void _config_ConfigurationChanged(object sender, EventArgs e)
         {
-            InitializeVirtualDesktop();
+            lock (_desktops)
+            {
+                InitializeVirtualDesktop();
+            }
             OnConfigurationChanged();
         }
 
         void _winWatch_WindowCreated(object sender, WindowCreationWatcherEventArgs e)
         {
             WindowRecovery.BackupWindow(e.Window);
-            _currentDesktop.ManagedWindows.Add(e.Window);
-            _currentDesktop.ReorganizeWindowOrder();
+            lock (_desktops)
+            {
+                _currentDesktop.ManagedWindows.Add(e.Window);
+                _currentDesktop.ReorganizeWindowOrder();
+            }
         }
         void _winWatch_WindowDestroyed(object sender, WindowCreationWatcherEventArgs e)
         {
             WindowRecovery.DeleteBackup(e.Window);
-            foreach (VirtualDesktop v in _desktops)
+            lock (_desktops)
             {
-                if (v.ManagedWindows.Contains(e.Window))
+                foreach (VirtualDesktop v in _desktops)
                 {
-                    v.ManagedWindows.Remove(e.Window);
-                    v.ReorganizeWindowOrder();
-                    break;
+                    if (v.ManagedWindows.Contains(e.Window))
+                    {
+                        v.ManagedWindows.Remove(e.Window);
+                        v.ReorganizeWindowOrder();
+                        break;
+                    }
                 }
             }
         }
@@ -110,17 +119,23 @@ namespace SharpDesktop
             {
                 throw new VirtualDesktopAlreadyAddedException(vd);
             }
-            _desktops.Add(vd);
+            lock (_desktops)
+            {
+                _desktops.Add(vd);
+            }
         }
         public SharpWindow FindManagedWindowByHandle(IntPtr hWnd)
         {
             SharpWindow window;
 
-            foreach (VirtualDesktop vd in _desktops)
+            lock (_desktops)
             {
-                if((window = vd.FindManagedWindowByHandle(hWnd)) != null)
+                foreach (VirtualDesktop vd in _desktops)
                 {
-                    return window;
+                    if((window = vd.FindManagedWindowByHandle(hWnd)) != null)
+                    {
+                        return window;
+                    }
                 }
             }
             return null;
@@ -138,11 +153,14 @@ namespace SharpDesktop
         }
         public VirtualDesktop FindVirtualDesktopByManagedWindow(SharpWindow w)
         {
-            foreach (VirtualDesktop vd in _desktops)
+            lock (_desktops)
             {
-                if (vd.ManagedWindows.Contains(w))
+                foreach (VirtualDesktop vd in _desktops)
                 {
-                    return vd;
+                    if (vd.ManagedWindows.Contains(w))
+                    {
+                        return vd;
+                    }
                 }
             }
             return null;
@@ -177,16 +195,22 @@ namespace SharpDesktop
             {
                 throw new ArgumentNullException();
             }
-            _desktops.Remove(vd);
+            lock (_desktops)
+            {
+                _desktops.Remove(vd);
+            }
         }
         public void RestoreDesktop()
         {
             _winWatch.StopWatching();
-            foreach (VirtualDesktop vd in _desktops)
+            lock (_desktops)
             {
-                if (vd != _currentDesktop)
+                foreach (VirtualDesktop vd in _desktops)
                 {
-                    vd.ShowManagedWindows();
+                    if (vd != _currentDesktop)
+                    {
+                        vd.ShowManagedWindows();
+                    }
                 }
             }
             WindowRecovery.ClearAllBackups();
@@ -202,9 +226,12 @@ namespace SharpDesktop
             {
                  throw new VirtualDesktopNotInControllerException(vd);
             }
-            vd.ShowManagedWindows();
-            _currentDesktop.HideManagedWindows();
-            _currentDesktop = vd;
+            lock (_desktops)
+            {
+                vd.ShowManagedWindows();
+                _currentDesktop.HideManagedWindows();
+                _currentDesktop = vd;
+            }
             OnVirtualDesktopChanged();
         }
 

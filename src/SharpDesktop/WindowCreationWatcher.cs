@@ -22,7 +22,7 @@ namespace SharpDesktop
 
                 lock (_windowList)
                 {
-                    list = _windowList;
+                    list = new List<SharpWindow>(_windowList);
                 }
                 return list;
             }
@@ -72,7 +72,10 @@ namespace SharpDesktop
                         if ((exStyle.ToInt32() & (Int32)GWL_EX.WS_EX_TOOLWINDOW) == 0)
                         {
                             w = new SharpWindow(hWnd);
-                            WindowList.Add(w);
+                            lock (_windowList)
+                            {
+                                _windowList.Add(w);
+                            }
                             OnWindowCreated(new WindowCreationWatcherEventArgs(w));
                         }
                     }
@@ -137,7 +140,10 @@ namespace SharpDesktop
             {
                 foreach (SharpWindow w in windowsToRemove)
                 {
-                    WindowList.Remove(w);
+                    lock (_windowList)
+                    {
+                        _windowList.Remove(w);
+                    }
                 }
             }
         }

@@ -14,6 +14,7 @@
 #include <string.h>
 
 #define GW_HWNDNEXT 2
+#define GW_CHILD 5
 #define GWL_EXSTYLE (-20)
 #define GWL_STYLE (-16)
 #define WS_VISIBLE 0x10000000
@@ -175,6 +176,11 @@ Window GetWindow(Window hWnd, unsigned int cmd)
         return 0;
     }
     windows = TopLevelWindows(&count);
+    // Of the desktop (root) window, only the topmost child is asked for
+    if (cmd == GW_CHILD && hWnd == DefaultRootWindow(display) && count > 0)
+    {
+        below = windows[count - 1];
+    }
     for (i = 1; cmd == GW_HWNDNEXT && i < count; i++)
     {
         if (windows[i] == hWnd)

@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using Xunit;
 
@@ -34,8 +35,12 @@ namespace SharpDesktop.Tests
             Assert.Equal(6, config.DesktopNames[5].DesktopNo);
 
             config.DesktopAmount = 2;
-            Assert.Equal(2, config.DesktopNames.Count);
+            Assert.Equal(2, config.DesktopNames.Select().Length);
             Assert.Equal(2, config.DesktopNames[1].DesktopNo);
+
+            // Before a save, the rows deleted above are still in the table
+            config.DesktopAmount = 3;
+            Assert.Equal(new object[] { 1, 2, 3 }, Array.ConvertAll(config.DesktopNames.Select("", "DesktopNo"), row => row["DesktopNo"]));
         }
 
         [Fact]
@@ -58,6 +63,7 @@ namespace SharpDesktop.Tests
             Assert.True(raised);
             Configuration reread = new Configuration();
             Assert.Equal(3, reread.DesktopAmount);
+            Assert.Equal(3, reread.DesktopNames.Count);
             Assert.Equal("Mail", reread.DesktopNames[2].DesktopName);
             Assert.Equal(3, reread.XLayout);
             Assert.Equal(1, reread.YLayout);
@@ -73,9 +79,12 @@ namespace SharpDesktop.Tests
             Configuration config = new Configuration();
 
             config.XLayout = 2;
+            config.DesktopAmount = 2;
             config.RejectChanges();
 
             Assert.Equal(1, config.XLayout);
+            Assert.Equal(4, config.DesktopAmount);
+            Assert.Equal(4, config.DesktopNames.Select().Length);
         }
     }
 }

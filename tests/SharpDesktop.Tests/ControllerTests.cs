@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using SharpDesktop.NativeCalls;
 using Xunit;
 
@@ -60,6 +61,19 @@ namespace SharpDesktop.Tests
             controller.ShowVirtualDesktop(desktops[0]);
             Assert.Equal(2, changes);
             Assert.Throws<VirtualDesktopNotInControllerException>(() => controller.ShowVirtualDesktop(new VirtualDesktop()));
+        }
+
+        [Fact]
+        public async Task HidingPassesOverAWindowClosedBeforeTheWatcherSawIt()
+        {
+            VirtualDesktop vd = new VirtualDesktop();
+            SharpWindow w = OpenWindow();
+            vd.ManagedWindows.Add(w);
+            vd.ManagedWindows.Add(new SharpWindow(new IntPtr(1)));
+
+            Task hiding = Task.Run(() => vd.HideManagedWindows());
+            Assert.Same(hiding, await Task.WhenAny(hiding, Task.Delay(5000)));
+            Assert.False(User32.IsWindowVisible(w.Handle));
         }
 
         [Fact]

@@ -54,6 +54,17 @@ namespace SharpDesktop.Tests
                 SharpWindow w = OpenWindow();
                 WaitFor(() => created != null && created.Handle == w.Handle);
 
+                // Going through the list while the watcher adds a window
+                SharpWindow second = null;
+                foreach (SharpWindow x in watcher.WindowList)
+                {
+                    if (second == null)
+                    {
+                        second = OpenWindow();
+                        WaitFor(() => created.Handle == second.Handle);
+                    }
+                }
+
                 Process.Start("xprop", "-id " + w.Handle + " -f WM_STATE 32c -set WM_STATE 3").WaitForExit();
                 WaitFor(() => minimized != null && minimized.Handle == w.Handle);
 

@@ -14,6 +14,7 @@ namespace SharpDesktop
         object _sleepLock;
         static IntPtr _desktopStorageHandle;
 
+        // A copy: the watcher thread alone changes _windowList, and reads it without the lock
         public List<SharpWindow> WindowList
         {
             get
@@ -94,7 +95,7 @@ namespace SharpDesktop
         {
             SharpWindow window = null;
 
-            foreach (SharpWindow w in WindowList)
+            foreach (SharpWindow w in _windowList)
             {
                 if (w.Handle == hWnd)
                 {
@@ -128,7 +129,7 @@ namespace SharpDesktop
         {
             ArrayList windowsToRemove = new ArrayList();
 
-            foreach (SharpWindow w in WindowList)
+            foreach (SharpWindow w in _windowList)
             {
                 if (w.CheckIsAlive == false)
                 {
@@ -149,7 +150,7 @@ namespace SharpDesktop
         }
         void ResetWindowsCheckAlive()
         {
-            foreach (SharpWindow w in WindowList)
+            foreach (SharpWindow w in _windowList)
             {
                 w.CheckIsAlive = false;
             }

@@ -50,11 +50,11 @@ namespace SharpDesktop
         {
             get
             {
-                return ((ConfigDataSet.ConfigurationRow)_configDS.Configuration.Rows[0]).DesktopAmount;
+                return _configDS.Configuration[0].DesktopAmount;
             }
             set
             {
-                ((ConfigDataSet.ConfigurationRow)_configDS.Configuration.Rows[0]).DesktopAmount = value;
+                _configDS.Configuration[0].DesktopAmount = value;
                 AdjustDesktopNamesTable();
             }
         }
@@ -63,11 +63,11 @@ namespace SharpDesktop
         {
             get
             {
-                return ((ConfigDataSet.ConfigurationRow)_configDS.Configuration.Rows[0]).XLayout;
+                return _configDS.Configuration[0].XLayout;
             }
             set
             {
-                ((ConfigDataSet.ConfigurationRow)_configDS.Configuration.Rows[0]).XLayout = value;
+                _configDS.Configuration[0].XLayout = value;
             }
         }
 
@@ -75,11 +75,11 @@ namespace SharpDesktop
         {
             get
             {
-                return ((ConfigDataSet.ConfigurationRow)_configDS.Configuration.Rows[0]).YLayout;
+                return _configDS.Configuration[0].YLayout;
             }
             set
             {
-                ((ConfigDataSet.ConfigurationRow)_configDS.Configuration.Rows[0]).YLayout = value;
+                _configDS.Configuration[0].YLayout = value;
             }
         }
 
@@ -87,11 +87,11 @@ namespace SharpDesktop
         {
             get
             {
-                return ((ConfigDataSet.ConfigurationRow)_configDS.Configuration.Rows[0]).ShowNames;
+                return _configDS.Configuration[0].ShowNames;
             }
             set
             {
-                ((ConfigDataSet.ConfigurationRow)_configDS.Configuration.Rows[0]).ShowNames = value;
+                _configDS.Configuration[0].ShowNames = value;
             }
         }
 

@@ -85,7 +85,6 @@ namespace SharpDesktop.NativeCalls
 
     public enum GWL
     {
-        GWL_STYLE = -16,
         GWL_EXSTYLE = -20
     }
 

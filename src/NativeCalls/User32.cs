@@ -61,7 +61,7 @@ namespace SharpDesktop.NativeCalls
         #region Messages
 
         [DllImport("user32.dll")]
-        public static extern IntPtr SendMessage(IntPtr hWnd, uint Msg, int wParam, int lParam);
+        public static extern IntPtr SendMessage(IntPtr hWnd, WM Msg, int wParam, int lParam);
 
         [DllImport("user32.dll")]
         public static extern IntPtr SendMessageTimeout(IntPtr hWnd, uint Msg, IntPtr wParam, IntPtr lParam, SendMessageTimeoutFlags fuFlags, uint uTimeout, out IntPtr lpdwResult);
@@ -86,10 +86,10 @@ namespace SharpDesktop.NativeCalls
         private static extern int GetWindowLong32(IntPtr hWnd, GWL nIndex);
 
         [DllImport("user32.dll")]
-        public static extern int SetWindowLong(IntPtr hWnd, int nIndex, int dwNewLong);
+        public static extern int SetWindowLong(IntPtr hWnd, GWL nIndex, int dwNewLong);
 
         [DllImport("user32.dll")]
-        public static extern bool SetLayeredWindowAttributes(IntPtr hwnd, uint crKey, byte bAlpha, uint dwFlags);
+        public static extern bool SetLayeredWindowAttributes(IntPtr hwnd, uint crKey, byte bAlpha, LayeredWindowAttributeFlags dwFlags);
 
         public static IntPtr GetClassLongPtr(IntPtr hWnd, GetClassLongPtr nIndex)
         {

@@ -158,8 +158,8 @@ namespace SharpDesktop
             RECT wWinRect = new RECT();
 
             wExtLong = User32.GetWindowLongPtr(_windowHandle, GWL.GWL_EXSTYLE);
-            User32.SetWindowLong(_windowHandle, (int)GWL.GWL_EXSTYLE, wExtLong.ToInt32() | (int)GWL_EX.WS_EX_LAYERED);
-            User32.SetLayeredWindowAttributes(_windowHandle, 0, 1, (uint)LayeredWindowAttributeFlags.LWA_ALPHA);
+            User32.SetWindowLong(_windowHandle, GWL.GWL_EXSTYLE, wExtLong.ToInt32() | (int)GWL_EX.WS_EX_LAYERED);
+            User32.SetLayeredWindowAttributes(_windowHandle, 0, 1, LayeredWindowAttributeFlags.LWA_ALPHA);
             User32.ShowWindow(_windowHandle, WindowShowStyle.Restore);
             User32.SetForegroundWindow(_windowHandle); // Set to top-level for 0-offset for window-coordinates
             User32.GetWindowRect(_windowHandle, ref wWinRect);
@@ -168,9 +168,9 @@ namespace SharpDesktop
             // move it far away from the main Workspace 
             User32.MoveWindow(_windowHandle, wWinRect.left, -15000, wWinWidth, wWinHeight, true);
             // Restore the original extended style
-            User32.SetWindowLong(_windowHandle, (int)GWL.GWL_EXSTYLE, wExtLong.ToInt32());
+            User32.SetWindowLong(_windowHandle, GWL.GWL_EXSTYLE, wExtLong.ToInt32());
             // Repaint the window
-            User32.SendMessage(_windowHandle, 0x000F, 0, 0);
+            User32.SendMessage(_windowHandle, WM.WM_PAINT, 0, 0);
 
             Bitmap wWinBitmap = new Bitmap(wWinWidth, wWinHeight); // To store the window-image
             Graphics gfxBeingCloned = Graphics.FromImage(wWinBitmap); // To draw the window onto

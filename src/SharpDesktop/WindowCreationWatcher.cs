@@ -53,7 +53,6 @@ namespace SharpDesktop
         bool EnumWindowsProc(IntPtr hWnd, IntPtr lParams)
         {
             SharpWindow w;
-            IntPtr e = User32.GetWindowLongPtr(hWnd, GWL.GWL_STYLE);
             IntPtr exStyle = User32.GetWindowLongPtr(hWnd, GWL.GWL_EXSTYLE);
             bool visible = User32.IsWindowVisible(hWnd);
             bool iconic = User32.IsIconic(hWnd);
@@ -65,10 +64,10 @@ namespace SharpDesktop
             }
             else
             {
-                if (visible || (IntPtr)User32.GetParent(hWnd) == _desktopStorageHandle)
+                if (visible || User32.GetParent(hWnd) == _desktopStorageHandle)
                 {
-                    if (User32.GetParent(hWnd) == IntPtr.Zero || (IntPtr)User32.GetParent(hWnd) == User32.GetDesktopWindow()
-                        || (IntPtr)User32.GetParent(hWnd) == _desktopStorageHandle)
+                    if (User32.GetParent(hWnd) == IntPtr.Zero || User32.GetParent(hWnd) == User32.GetDesktopWindow()
+                        || User32.GetParent(hWnd) == _desktopStorageHandle)
                     {
                         if ((exStyle.ToInt32() & (Int32)GWL_EX.WS_EX_TOOLWINDOW) == 0)
                         {

@@ -16,8 +16,6 @@
 #define GW_HWNDNEXT 2
 #define GW_CHILD 5
 #define GWL_EXSTYLE (-20)
-#define GWL_STYLE (-16)
-#define WS_VISIBLE 0x10000000
 #define WS_EX_TOOLWINDOW 0x00000080
 #define SW_HIDE 0
 #define SW_SHOW 5
@@ -329,10 +327,6 @@ intptr_t GetWindowLongPtr(Window hWnd, int index)
     }
     if (XGetWindowAttributes(display, hWnd, &a))
     {
-        if (index == GWL_STYLE && a.map_state == IsViewable)
-        {
-            style = WS_VISIBLE;
-        }
         // Mono marks a tool window as skipping the taskbar
         if (index == GWL_EXSTYLE && (a.override_redirect
                 || HasAtom(hWnd, "_NET_WM_WINDOW_TYPE", "_NET_WM_WINDOW_TYPE_UTILITY")

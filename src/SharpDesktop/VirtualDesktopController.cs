@@ -171,10 +171,10 @@ namespace SharpDesktop
         }
         public int GetDesktopNumber(VirtualDesktop vd)
         {
-            VirtualDesktop[] wArray = GetVirtualDesktopArray();
-            for (int i = 0; i < wArray.Length; i++)
+            VirtualDesktop[] desktops = GetVirtualDesktopArray();
+            for (int i = 0; i < desktops.Length; i++)
             {
-                if (wArray[i] == vd)
+                if (desktops[i] == vd)
                 {
                     return i + 1;
                 }   

@@ -35,11 +35,11 @@ namespace SharpDesktop
             }
             try
             {
-                FileStream s = new FileStream(BackupPath + w.Handle.ToString(), FileMode.Create);
-                StreamWriter b = new StreamWriter(s);
+                FileStream stream = new FileStream(BackupPath + w.Handle.ToString(), FileMode.Create);
+                StreamWriter writer = new StreamWriter(stream);
 
-                b.Write(w.Handle.ToInt64().ToString(CultureInfo.InvariantCulture));
-                b.Close();
+                writer.Write(w.Handle.ToInt64().ToString(CultureInfo.InvariantCulture));
+                writer.Close();
             }
             catch (Exception)
             {
@@ -60,8 +60,8 @@ namespace SharpDesktop
         {
             try
             {
-                string[] f = Directory.GetFiles(BackupPath);
-                foreach (string path in f)
+                string[] files = Directory.GetFiles(BackupPath);
+                foreach (string path in files)
                 {
                     File.Delete(path);
                 }
@@ -98,32 +98,32 @@ namespace SharpDesktop
         }
         public static List<SharpWindow> RecoverWindows()
         {
-            List<SharpWindow> l = new List<SharpWindow>();
+            List<SharpWindow> windows = new List<SharpWindow>();
 
             if (HasBackups())
             {
-                string[] d = Directory.GetFiles(BackupPath);
-                FileStream s;
+                string[] files = Directory.GetFiles(BackupPath);
+                FileStream stream;
 
-                foreach (var i in d)
+                foreach (var path in files)
                 {
-                    s = new FileStream(i, FileMode.Open);
-                    StreamReader b = new StreamReader(s);
+                    stream = new FileStream(path, FileMode.Open);
+                    StreamReader reader = new StreamReader(stream);
                     long handle;
 
-                    if (long.TryParse(b.ReadToEnd().Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out handle))
+                    if (long.TryParse(reader.ReadToEnd().Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out handle))
                     {
-                        l.Add(new SharpWindow(new IntPtr(handle)));
+                        windows.Add(new SharpWindow(new IntPtr(handle)));
                     }
-                    b.Close();
+                    reader.Close();
                 }
             }
-            return l;
+            return windows;
         }
         public static void RestoreWindows()
         {
-            List<SharpWindow> l = RecoverWindows();
-            foreach (SharpWindow w in l)
+            List<SharpWindow> windows = RecoverWindows();
+            foreach (SharpWindow w in windows)
             {
                 w.ShowWindow();
             }

@@ -39,14 +39,10 @@ namespace SharpDesktop
         {
             get
             {
-                List<SharpWindow> returnVar;
-
                 lock (_managedWindows)
                 {
-                    returnVar = _managedWindows;
+                    return _managedWindows;
                 }
-
-                return returnVar;
             }
         }
 

@@ -19,13 +19,10 @@ namespace SharpDesktop
         {
             get
             {
-                List<SharpWindow> list;
-
                 lock (_windowList)
                 {
-                    list = new List<SharpWindow>(_windowList);
+                    return new List<SharpWindow>(_windowList);
                 }
-                return list;
             }
         }
         public static IntPtr DesktopStorageHandle
